@@ -29,8 +29,6 @@ namespace Weltaren.net
             string auth  = Convert.ToBase64String(Encoding.UTF8.GetBytes(this._Account + ":" + this._TimeStr));
             string param = "{\"exten\":\"8000\"}";
 
-            // GetResponse throws a WebException for error status codes, and nothing here catches
-            // it, so a failed call ends the page instead of printing the reply.
             string res   = PostJson(url, param, auth);
 
             Response.Write(_TimeStr);
@@ -96,7 +94,16 @@ namespace Weltaren.net
             uploadstream.Close();
 
             //获取返回的信息
-            HttpWebResponse response = (HttpWebResponse)request.GetResponse();
+            // A reply with an error status is read like any other; no reply at all still throws.
+            HttpWebResponse response;
+            try
+            {
+                response = (HttpWebResponse)request.GetResponse();
+            }
+            catch (WebException ex) when (ex.Response != null)
+            {
+                response = (HttpWebResponse)ex.Response;
+            }
 
             //获取返回流
             Stream myResponseStream = response.GetResponseStream();
