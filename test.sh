@@ -14,5 +14,6 @@ check "extension 8000's state" stubs/accounts.json '{"success": true, "exten": "
 other=$(mktemp)
 sed 's/"secret": "[^"]*"/"secret": "other"/' stubs/accounts.json > "$other"
 check "the refusal of a wrong secret" "$other" '{"success": false, "message": "wrong sig"}'
+rm -f "$other"
 echo "$passed passed, $failed failed"
 [ $failed = 0 ]
