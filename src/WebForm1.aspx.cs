@@ -110,6 +110,8 @@ namespace Weltaren.net
 
             StreamReader myStreamReader = new StreamReader(myResponseStream, Encoding.UTF8);
             string retString            = myStreamReader.ReadToEnd();
+            myStreamReader.Close();
+            response.Close();
 
             return retString;
         }
