@@ -11,8 +11,9 @@ check() {
   if [[ $page == *"<br/>$3"* ]]; then passed=$((passed + 1)); else failed=$((failed + 1)); echo "FAIL: $1"; cat start.log; fi
 }
 state=$(python3 -c 'import json; print(json.load(open("stubs/accounts.json"))["N000******"]["extens"]["8000"])')
-check "extension 8000's state" stubs/accounts.json '{"success": true, "exten": "8000", "state": "'"$state"'"}'
-check "the state on the third load" stubs/accounts.json '{"success": true, "exten": "8000", "state": "'"$state"'"}' 2
+reply='{"success": true, "exten": "8000", "state": "'"$state"'"}'
+check "extension 8000's state" stubs/accounts.json "$reply"
+check "the state on the third load" stubs/accounts.json "$reply" 2
 other=$(mktemp)
 sed 's/"secret": "[^"]*"/"secret": "other"/' stubs/accounts.json > "$other"
 check "the refusal of a wrong secret" "$other" '{"success": false, "message": "wrong sig"}'
