@@ -66,21 +66,17 @@ namespace Weltaren.net
         private string PostJson(string url_,string param_,string auth_)
         {
             //请求URL地址，格式参考，https://7moor.com/?page_id=10047
-            var url = url_;
-            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url_);
             //定义请求类型，必须是POST
             request.Method = "POST";
             //定义请求内容的类型
             request.ContentType = "application/json;charset=UTF-8";
 
-            //定义需要POST提交的内容
-            var psoStr = param_;
-
             //需要在Http Request的Headers属性中加入Authorization属性，Authorization= Base64BinaryEncode(“用户名:时间戳”)
             request.Headers.Add("Authorization", auth_);
 
             //将POST内容输出到byte流
-            byte[] bs = Encoding.UTF8.GetBytes(psoStr);
+            byte[] bs = Encoding.UTF8.GetBytes(param_);
 
             //设置header长度
             request.ContentLength = bs.Length;
