@@ -49,10 +49,9 @@ namespace Weltaren.net
         /// <returns></returns>
         private string GetMd5(string code)
         {
-            var result = string.Empty;
             // The hex digest is lowered here and raised again by the caller in Page_Load, so the
             // sig sent is always upper case.
-            result = System.Web.Security.FormsAuthentication.HashPasswordForStoringInConfigFile(code, "MD5").ToLower();
+            var result = System.Web.Security.FormsAuthentication.HashPasswordForStoringInConfigFile(code, "MD5").ToLower();
             return result;
         }
 
